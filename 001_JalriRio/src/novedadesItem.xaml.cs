@@ -5,6 +5,10 @@ using Xamarin.Forms;
 
 namespace JalriRio
 {
+    public class NovedadItemWebView : WebView
+    {
+    }
+
 	public partial class novedadesItem : ContentPage
 	{
 		Label bottomLabel;

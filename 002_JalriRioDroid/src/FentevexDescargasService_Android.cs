@@ -14,6 +14,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(JalriRio.Droid.FentevexDescargasService_Android))]
 namespace JalriRio.Droid 
 {
     public class FentevexDescargasService_Android : Java.Lang.Object, IFentevexDescargasService
@@ -258,8 +259,8 @@ namespace JalriRio.Droid
             if (xmlUrl == "" || xmlUrl == "-1")
                 return;
 
-            // descargarArchivo is async void and only starts DownloadFileAsync, so the index file
-            // may still be downloading when the date below is saved.
+            // descargarArchivo downloads the whole file before returning (this runs on a worker
+            // thread), so the index exists when the date below is saved and the start checks it.
             descargarArchivo(xmlUrl, "IndiceNovedades.xml");
             DateTime fechaX = ws.getFechaNovedades();
             try { 
@@ -350,9 +351,8 @@ namespace JalriRio.Droid
         }
 
         /// <summary>
-        /// Each call replaces the shared webClient field; a download started earlier keeps its own
-        /// instance, but the completion handler disposes whatever the field points to when it
-        /// fires.
+        /// Each call replaces the shared webClient field and waits for the whole file, so callers
+        /// must be off the UI thread.
         /// </summary>
         private async void descargarArchivo(string url, string fileName)
         {
@@ -367,9 +367,8 @@ namespace JalriRio.Droid
             webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(client_DownloadFileCompleted);
             try
             {
-                // Only errors raised while the request starts are caught here; failures during the
-                // transfer arrive through the completion event's Error property.
-                webClient.DownloadFileAsync(uri, pathFile);//guardar archivo
+                // Any failure of the request or the transfer is caught here.
+                webClient.DownloadFile(uri, pathFile);//guardar archivo
             }
             catch (Exception e)
             {

@@ -1,11 +1,5 @@
 using Android.App;
-using Android.Content;
 using Android.OS;
-using Android.Runtime;
-using Android.Views;
-using Android.Widget;
-using JalriRio.Services;
-using JalriRio.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 

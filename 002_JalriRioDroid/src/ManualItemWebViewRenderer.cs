@@ -1,15 +1,9 @@
-using Android.App;
-using Android.Content;
-using Android.OS;
-using Android.Runtime;
-using Android.Views;
 using Android.Webkit;
-using Android.Widget;
 using JalriRio.Droid;
-using JalriRio.ListViewItem;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(JalriRio.ManualItemWebView), typeof(JalriRio.Droid.ManualItemWebViewRenderer))]
 namespace JalriRio.Droid
 {
     /// <summary>
@@ -19,7 +13,7 @@ namespace JalriRio.Droid
     public class ManualItemWebViewRenderer : WebViewRenderer
     {
 
-        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.WebView> e)
         {
             base.OnElementChanged(e);
 
