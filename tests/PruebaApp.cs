@@ -35,6 +35,9 @@ namespace JalriRio.Tests
                 File.Delete(archivo);
             Environment.SetEnvironmentVariable("FENTEVEX_CONTENIDO", null);
             Host.Respuestas.Clear();
+            // Each test is the app's own process: its singletons start empty.
+            typeof(PagesController).GetField("pController", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            typeof(DataParserController).GetField("dParser", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
 
         /// <summary>Nothing the app left uncaught on the main thread, which would crash it on Android.</summary>
@@ -145,6 +148,43 @@ namespace JalriRio.Tests
         {
             Assert.True(Host.Esperar(() => Elemento<AbsoluteLayout>(pagina, "layout").Children.OfType<T>().Single().IsVisible), "el artículo no se mostró");
             return Host.Run(() => Elemento<AbsoluteLayout>(pagina, "layout").Children.OfType<T>().Single());
+        }
+
+        /// <summary>The first element of type T inside the page.</summary>
+        protected static T Primero<T>(Element elemento) where T : Element
+        {
+            return Host.Run(() => dentro(elemento).OfType<T>().First());
+        }
+
+        static System.Collections.Generic.IEnumerable<Element> dentro(Element e)
+        {
+            foreach (Element hijo in ((IElementController)e).LogicalChildren)
+            {
+                yield return hijo;
+                foreach (Element nieto in dentro(hijo))
+                    yield return nieto;
+            }
+        }
+
+        /// <summary>From the start menu: Novedades, which opens the news section on its home.</summary>
+        protected static novedadesPage AbrirNovedades()
+        {
+            Tocar(Elemento<View>(Pagina<menuInicioPage>(), "iconNov"));
+            Pagina<novedadesInicioPage>();
+            return (novedadesPage)Host.Run(() => Application.Current.MainPage.Navigation.ModalStack.Last());
+        }
+
+        /// <summary>From the start menu: Más, answering its action sheet with this option.</summary>
+        protected static T AbrirMas<T>(string opcion) where T : Page
+        {
+            Responder(opcion);
+            Tocar(Elemento<View>(Pagina<menuInicioPage>(), "iconMas"));
+            return Pagina<T>();
+        }
+
+        protected static void Volver()
+        {
+            Host.Run(() => Application.Current.MainPage.Navigation.PopAsync());
         }
 
         protected static WebViewSource Fuente(WebView vista)
