@@ -27,7 +27,6 @@ namespace Android.Util
     public class DisplayMetrics
     {
         public int WidthPixels = 1080;
-        public int HeightPixels = 1920;
         public float Density = 3.0f;
     }
 }
