@@ -47,7 +47,7 @@ namespace JalriRio.Tests
 
             // Opened again with the server gone, it comes from disk.
             Environment.SetEnvironmentVariable("FENTEVEX_CONTENIDO", Path.Combine(Path.GetTempPath(), "sin-servidor"));
-            Host.Run(() => Application.Current.MainPage.Navigation.PopAsync());
+            Volver();
             Tocar(Elemento<ListView>(Pagina<manualesPage>(), "listView2"), i => ((Nodo)i).titulo == "Política de calidad");
             pagina = Pagina<manualItemPage>();
             Assert.IsType<HtmlWebViewSource>(Fuente(VistaWeb<ManualItemWebView>(pagina)));
@@ -63,7 +63,7 @@ namespace JalriRio.Tests
             var descargados = XDocument.Load(Ruta("Descargados.xml"));
             descargados.Descendants("FechaAgregado").First().Value = "01/01/2020 00:00:00";
             descargados.Save(Ruta("Descargados.xml"));
-            Host.Run(() => Application.Current.MainPage.Navigation.PopToRootAsync());
+            VolverAlInicio();
 
             Responder(true);
             pagina = AbrirArticuloManual("Política de calidad");
@@ -89,7 +89,7 @@ namespace JalriRio.Tests
             Assert.True(Esperar(() => Host.Describir().Contains("Error al descargar algunos archivos relacionados")));
 
             // A missing html: the fatal banner, and nothing is recorded.
-            Host.Run(() => Application.Current.MainPage.Navigation.PopToRootAsync());
+            VolverAlInicio();
             pagina = AbrirArticuloManual("Gestión de procesos", "Control de documentos");
             Assert.True(Esperar(() => Host.Describir().Contains("Error al descargar el archivo html")));
             Assert.Null(RegistroDescargado(2));

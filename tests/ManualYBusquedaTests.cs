@@ -51,7 +51,7 @@ namespace JalriRio.Tests
             Assert.Equal(new[] { "Equipos de medición" }, Titulos(Resultados(buscador)));
             Tocar(Resultados(buscador), i => true);
             Assert.Equal("Equipos de medición", Pagina<manualItemPage>().Title);
-            Host.Run(() => Application.Current.MainPage.Navigation.PopToRootAsync());
+            VolverAlInicio();
 
             Tocar(Elemento<View>(Pagina<menuInicioPage>(), "iconMan"));
             var manual = Pagina<manualesPage>();

@@ -122,9 +122,9 @@ namespace JalriRio.Tests
         {
             Iniciar(mbDescargas: 50);
             VistaWeb<ManualItemWebView>(AbrirArticuloManual("Política de calidad"));
-            Host.Run(() => Application.Current.MainPage.Navigation.PopToRootAsync());
+            VolverAlInicio();
             VistaWeb<ManualItemWebView>(AbrirArticuloManual("Gestión de procesos", "Control de documentos"));
-            Host.Run(() => Application.Current.MainPage.Navigation.PopToRootAsync());
+            VolverAlInicio();
 
             var ajustes = AbrirMas<ajustesPage>("Ajustes");
             Tocar(Elemento<ListView>(ajustes, "listViewAjustes"), i => ((Ajuste)i).titulo == "Descargas");

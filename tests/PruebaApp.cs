@@ -187,6 +187,11 @@ namespace JalriRio.Tests
             Host.Run(() => Application.Current.MainPage.Navigation.PopAsync());
         }
 
+        protected static void VolverAlInicio()
+        {
+            Host.Run(() => Application.Current.MainPage.Navigation.PopToRootAsync());
+        }
+
         protected static WebViewSource Fuente(WebView vista)
         {
             return Host.Run(() => vista.Source);

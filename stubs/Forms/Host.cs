@@ -192,6 +192,7 @@ namespace StandIn
         static void Mostrar(Page p)
         {
             ((IVisualElementController)p).IsPlatformEnabled = true;
+            ((IPageController)p).SendAppearing();
             if (p is NavigationPage nav)
             {
                 if (enlazadas.Add(nav))
@@ -209,7 +210,6 @@ namespace StandIn
                         Mostrar(nav.CurrentPage);
                     };
                 }
-                ((IPageController)p).SendAppearing();
                 Mostrar(nav.CurrentPage);
                 return;
             }
@@ -222,12 +222,10 @@ namespace StandIn
                 }
                 if (md.Master != null)
                     ((IVisualElementController)md.Master).IsPlatformEnabled = true;
-                ((IPageController)p).SendAppearing();
                 if (md.Detail != null)
                     Mostrar(md.Detail);
                 return;
             }
-            ((IPageController)p).SendAppearing();
             crearRenderers(p);
         }
 
