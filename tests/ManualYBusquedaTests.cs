@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using StandIn;
 using Xamarin.Forms;
@@ -42,11 +43,15 @@ namespace JalriRio.Tests
         [Fact]
         public void LaBusquedaCubreManualYNovedadesDesdeElInicioYSoloElManualDesdeElManual()
         {
-            Iniciar();
+            Iniciar(mbDescargas: 50);
             Tocar(Elemento<View>(Pagina<menuInicioPage>(), "iconBuscar"));
             var buscador = Pagina<buscadorPage>();
             Buscar(Elemento<SearchBar>(buscador, "SBarBuscador"), "envasado");
             Assert.Equal(new[] { "Nueva línea de envasado" }, Titulos(Resultados(buscador)));
+            // Left while it downloads, with the news section never opened: the download ends quietly.
+            Tocar(Resultados(buscador), i => true, Host.Run(() => Application.Current.MainPage.Navigation));
+            Assert.True(Esperar(() => File.Exists(Ruta("Descargas", "Novedades", "101", "Images", "foto.png"))));
+            Pagina<buscadorPage>();
             Buscar(Elemento<SearchBar>(buscador, "SBarBuscador"), "calibración");
             Assert.Equal(new[] { "Equipos de medición" }, Titulos(Resultados(buscador)));
             Tocar(Resultados(buscador), i => true);

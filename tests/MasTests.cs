@@ -120,6 +120,8 @@ namespace JalriRio.Tests
         [Fact]
         public void LasDescargasSeListanYLaSeleccionadaSeBorra()
         {
+            // Política de calidad's image is missing on the server: a partial download, listed but not recorded.
+            File.Delete(Path.Combine(CopiarContenido(), "Manual", "1", "Images", "foto.png"));
             Iniciar(mbDescargas: 50);
             VistaWeb<ManualItemWebView>(AbrirArticuloManual("Política de calidad"));
             VolverAlInicio();
@@ -135,14 +137,14 @@ namespace JalriRio.Tests
             Assert.Equal(new[] { "Control de documentos", "Política de calidad" }, Titulos(lista).OrderBy(t => t));
 
             Tocar(pagina, "Activar Modo Selección");
-            Tocar(lista, i => ((Articulo)i).titulo == "Política de calidad");
+            Tocar(lista, i => ((Articulo)i).titulo == "Control de documentos");
             Assert.Equal("1 Seleccionados", pagina.Title);
             Tocar(pagina, "Eliminar Selección");
 
-            Assert.Equal(new[] { "Control de documentos" }, Titulos(lista));
-            Assert.False(Directory.Exists(Ruta("Descargas", "Manual", "1")));
-            Assert.True(Directory.Exists(Ruta("Descargas", "Manual", "2")));
-            Assert.Equal(new[] { "2" }, XDocument.Load(Ruta("Descargados.xml")).Descendants("Id").Select(e => e.Value));
+            Assert.Equal(new[] { "Política de calidad" }, Titulos(lista));
+            Assert.True(Directory.Exists(Ruta("Descargas", "Manual", "1")));
+            Assert.False(Directory.Exists(Ruta("Descargas", "Manual", "2")));
+            Assert.Empty(XDocument.Load(Ruta("Descargados.xml")).Descendants("Id"));
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace JalriRio.Tests
         [Fact]
         public void LasNovedadesDeUnaEmpresaSeAbrenDesdeElInicioYDesdeElMenu()
         {
-            Iniciar();
+            Iniciar(mbDescargas: 50);
             var seccion = AbrirNovedades();
             var menu = seccion.menuPage.Menu;
             Assert.Equal(new[] { null, "Fentevex Argentina", "Fentevex Uruguay" }, Host.Run(() => menu.ItemsSource.Cast<MenuItemEmpresa>().Select(i => i.Empresa?.nombre).ToArray()));
@@ -27,6 +27,11 @@ namespace JalriRio.Tests
             var empresa = Pagina<novedadesEmpresaPage>();
             Assert.Equal("Fentevex Argentina", empresa.Title);
             Assert.Equal(new[] { "Nueva línea de envasado", "Certificación ISO 9001 renovada" }, Titulos(Primero<ListView>(empresa)));
+
+            // A news article left while it downloads: its download ends quietly.
+            Tocar(Primero<ListView>(empresa), i => ((Novedad)i).id == 102, Host.Run(() => seccion.Detail.Navigation));
+            Assert.True(Esperar(() => File.Exists(Ruta("Descargas", "Novedades", "102", "Certificación ISO 9001 renovada"))));
+            Pagina<novedadesEmpresaPage>();
 
             Tocar(menu, i => Empresa(i, "Fentevex Uruguay"));
             Assert.True(Esperar(() => Host.PaginaVisible.Title == "Fentevex Uruguay"));

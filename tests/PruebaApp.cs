@@ -95,11 +95,11 @@ namespace JalriRio.Tests
             Host.Run(() => vista.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(vista));
         }
 
-        /// <summary>Taps the first row of the list whose item passes the test.</summary>
-        protected static void Tocar(ListView lista, Func<object, bool> cual)
+        /// <summary>Taps the first row of the list whose item passes the test; with a navigation, goes back there in the same main-thread call.</summary>
+        protected static void Tocar(ListView lista, Func<object, bool> cual, INavigation volverEn = null)
         {
             Assert.True(Host.Esperar(() => lista.ItemsSource != null && lista.ItemsSource.Cast<object>().Any(cual)), "la fila no está en la lista");
-            Host.Run(() => lista.NotifyRowTapped(lista.ItemsSource.Cast<object>().ToList().FindIndex(i => cual(i)), null));
+            Host.Run(() => { lista.NotifyRowTapped(lista.ItemsSource.Cast<object>().ToList().FindIndex(i => cual(i)), null); volverEn?.PopAsync(); });
         }
 
         protected static void Tocar(Page pagina, string textoBoton)

@@ -171,11 +171,13 @@ namespace JalriRio
         }
 
         /// <summary>
-        /// Returns the top of the news Detail stack, or null when that page is not a novedadesItem.
+        /// Returns the top of the news Detail stack, or null when that page is not a novedadesItem or
+        /// the news section was never opened.
         /// </summary>
         public novedadesItem getCurrentNovedadItemPage()
         {
             var nPage = novedadesPage as MasterDetailPage;
+            if (nPage == null) return null;
             var navigationStack = nPage.Detail.Navigation.NavigationStack;
             var index = navigationStack.Count - 1;
             return navigationStack[index] as novedadesItem;

@@ -75,12 +75,10 @@ namespace JalriRio
         public void modoSelClick()
         {
             modoSel = !modoSel;
-            if (!modoSel)
+            // Entering and leaving the mode both start with no row selected.
+            foreach (Articulo art in descargas)
             {
-                foreach (Articulo art in descargas)
-                {
-                    art.descargado = true;
-                }
+                art.descargado = true;
             }
             setToolBar();
             listViewDescargas.ItemTemplate = new DataTemplate(modoSel ? typeof(ViewDescargaModoSelCell) : typeof(ViewDescargaCell));

@@ -2,12 +2,14 @@ using System;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 
 namespace JalriRio.Droid.Services
 {
     /// <summary>
     /// Downloads a package's files in order, off the UI thread. A failing .html is fatal and ends
-    /// the download; any other failing file is a partial error named in errorText.
+    /// the download; any other failing file is a partial error named in errorText. The finished
+    /// package is handed back on the main thread, after the push of the page that started it.
     /// </summary>
     public static class DownloadManager
     {
@@ -37,8 +39,11 @@ namespace JalriRio.Droid.Services
                         }
                     }
                 }
-                pack.finDownload(errorText, fatalError);
-                pack.Dispose();
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    pack.finDownload(errorText, fatalError);
+                    pack.Dispose();
+                });
             });
         }
     }

@@ -29,8 +29,6 @@ namespace JalriRio.Droid.Services
                 manualItemPage manPage = (manualItemPage)f;
                 if (manPage.nodoItem.id == articulo.id)
                 {
-                    // The download finishes off the UI thread, so the page update is marshalled to
-                    // the main thread.
                     Device.BeginInvokeOnMainThread(delegate {
                         manPage.stopLoading(errorText, fatalError);
                     });

@@ -84,15 +84,13 @@ namespace JalriRio.Droid.Services
                 novedadesItem novPage = (novedadesItem)PagesController.getPController().getLastPage();
                 if (novPage.nov.id == articulo.id)
                 {
-                    // The page update is posted to the main thread because the download completes
-                    // off the UI thread.
                     Device.BeginInvokeOnMainThread(delegate {
                         novPage.stopLoading(errorText, fatalError);
                     });
                     return;
                 }
             }
-            else if (PagesController.getPController().getCurrentNovedadItemPage().GetType() == typeof(novedadesItem))
+            else if (PagesController.getPController().getCurrentNovedadItemPage() != null)
             {
                 novedadesItem novPage = PagesController.getPController().getCurrentNovedadItemPage();
                 if (novPage.nov.id == articulo.id)
