@@ -1,6 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Xml.Linq;
 using StandIn;
 using Xamarin.Forms;
@@ -42,6 +45,56 @@ namespace JalriRio.Tests
 
             Assert.True(Dialogo("Error: No se pudieron descargar los archivos requeridos"));
             Assert.True(Esperar(() => actividad.IsFinishing));
+        }
+
+        [Fact]
+        public void UnaActualizacionDeIndicesQueNoLlegaConservaLosAnterioresYSeReintentaAlIniciarDeNuevo()
+        {
+            Iniciar();
+            string contenido = CopiarContenido();
+            File.WriteAllText(Path.Combine(contenido, "IndiceNovedades.xml"), File.ReadAllText(Path.Combine(contenido, "IndiceNovedades.xml")).Replace("Nueva línea de envasado", "Novedad nueva"));
+            foreach (string indice in new[] { "IndiceManual.xml", "IndiceNovedades.xml" })
+                File.SetLastWriteTime(Path.Combine(contenido, indice), DateTime.Now.AddMinutes(1));
+
+            // The server gives the index URLs, then the connection to its files drops.
+            var sinConexion = new TcpListener(IPAddress.Loopback, 0);
+            sinConexion.Start();
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)sinConexion.LocalEndpoint).Port);
+            sinConexion.Stop();
+            try
+            {
+                Assert.False(Iniciar().IsFinishing);
+                Assert.True(Dialogo("Descarga: Error al descargar"));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
+            Assert.Equal("ManualFentevex", XDocument.Load(Ruta("IndiceManual.xml")).Root.Name);
+            Assert.Contains("Nueva línea de envasado", File.ReadAllText(Ruta("IndiceNovedades.xml")));
+
+            Iniciar();
+            Assert.Contains("Novedad nueva", File.ReadAllText(Ruta("IndiceNovedades.xml")));
+        }
+
+        [Fact]
+        public void LaFechaDeNovedadesSinSuElementoOConOtroSeparadorDeFechasNoDetieneElInicio()
+        {
+            new XDocument(new XElement("Fechas", new XElement("FechaXMLManual"))).Save(Ruta("ArchivosFechas.xml"));
+            Assert.False(Iniciar().IsFinishing);
+
+            CultureInfo cultura = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.False(Iniciar().IsFinishing);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = cultura;
+            }
+            DateTime.ParseExact(XDocument.Load(Ruta("ArchivosFechas.xml")).Root.Element("FechaXMLNovedades").Value, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         [Fact]

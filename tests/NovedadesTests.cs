@@ -40,6 +40,16 @@ namespace JalriRio.Tests
             // The first entry closes the section.
             Tocar(menu, i => ((MenuItemEmpresa)i).Empresa == null);
             Pagina<menuInicioPage>();
+
+            // Opened again on the same menu, a selection navigates the new section alone.
+            var otra = AbrirNovedades();
+            Assert.Same(menu, otra.menuPage.Menu);
+            var detalleAnterior = Host.Run(() => seccion.Detail);
+            Tocar(menu, i => Empresa(i, "Fentevex Argentina"));
+            Assert.True(Esperar(() => Host.PaginaVisible.Title == "Fentevex Argentina"));
+            Assert.Same(detalleAnterior, Host.Run(() => seccion.Detail));
+            Tocar(menu, i => ((MenuItemEmpresa)i).Empresa == null);
+            Pagina<menuInicioPage>();
         }
 
         [Fact]

@@ -822,6 +822,9 @@ namespace JalriRio
 		//Comprobar que los elementos descargados existen
 		public void eliminarArticulosDescargadosInexistentes()
 		{
+			// Without both indexes no article can be told missing from them, so nothing is removed.
+			if (!DependencyService.Get<IFentevexDescargasService> ().existeIndiceManual () || !DependencyService.Get<IFentevexDescargasService> ().existeIndiceNovedades ())
+				return;
 			List<int> descargados = DependencyService.Get<IFentevexDescargasService> ().getIdDescargas (0);
 			List<int> novsDescargados = DependencyService.Get<IFentevexDescargasService> ().getIdDescargas (1);
 			ObservableCollection<Articulo> listaDescargas = new ObservableCollection<Articulo> ();

@@ -165,7 +165,7 @@ namespace JalriRio
             {
                 novMenuPage = new novedadesMenuPage();
             }
-            ((ListView) menu).ItemTemplate = new DataTemplate(typeof(MenuEmpresaCell));
+            novMenuPage.Menu.ItemTemplate = new DataTemplate(typeof(MenuEmpresaCell));
             return novMenuPage;
 
         }

@@ -39,23 +39,21 @@ namespace JalriRio
 			};
 			titulo.SetBinding(Label.TextProperty, new Binding("titulo"));
 
-			// These locals hide the public desc, img and flechaEntrar fields, which stay null;
-			// only titulo is assigned to its field.
-			Label desc = new Label
+			desc = new Label
 			{
 				Style = (Style)Application.Current.Resources["txtDescripcion"],
 				VerticalOptions = LayoutOptions.StartAndExpand
 			};
 			desc.SetBinding(Label.TextProperty, new Binding("desc"));
 
-			Image img = new Image {
+			img = new Image {
 				HeightRequest = 30,
 				WidthRequest = 30,
 				VerticalOptions = LayoutOptions.CenterAndExpand,
 				Aspect = Aspect.AspectFit,
 				Source = ImageSource.FromFile(ajuste.imgSrc)
 			};
-			Image flechaEntrar = new Image {
+			flechaEntrar = new Image {
 				HeightRequest = 20,
 				WidthRequest = 20,
 				VerticalOptions=LayoutOptions.CenterAndExpand,

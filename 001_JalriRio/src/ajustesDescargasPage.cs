@@ -59,8 +59,8 @@ namespace JalriRio
 			DataParserController.getDataParserController ().saveSetting ("MBDescargas");
 		}
 		/// <summary>
-		/// Runs from OnAppearing, so each appearance adds another ValueChanged handler to the
-		/// slider; repeated visits make one slider move trigger several identical updates.
+		/// Runs from OnAppearing; the ValueChanged handler is taken off before it is added, so the
+		/// slider holds it once however many times the page appears.
 		/// </summary>
 		private async void cargarDatosDescargas () {
 			// Cleanup runs before measuring so that usage only counts articles that still exist.
@@ -78,18 +78,20 @@ namespace JalriRio
 			progressUtilizacion.Progress = mbDescargados / slider.Value;
 			// Hooked after the constructor has set the initial value, so loading the stored
 			// allowance does not write it straight back.
-			slider.ValueChanged += (object sender, ValueChangedEventArgs e) =>
-			{
-				double value = Math.Round(e.NewValue, 1);
-				String stringaux = value.ToString();
-				labelSlider.Text = stringaux + " MB";
-				// Stores the value rounded to one decimal, matching the label; it is only saved on
-				// OnDisappearing.
-				DataParserController.getDataParserController().setMBDescargas(Math.Round(e.NewValue,1));
-			};
+			slider.ValueChanged -= sliderValueChanged;
+			slider.ValueChanged += sliderValueChanged;
 			// Reached only after both background tasks finish, so the spinner stays up until usage
 			// is known.
 			stopLoading ();
+		}
+		private void sliderValueChanged (object sender, ValueChangedEventArgs e)
+		{
+			double value = Math.Round(e.NewValue, 1);
+			String stringaux = value.ToString();
+			labelSlider.Text = stringaux + " MB";
+			// Stores the value rounded to one decimal, matching the label; it is only saved on
+			// OnDisappearing.
+			DataParserController.getDataParserController().setMBDescargas(Math.Round(e.NewValue,1));
 		}
 		protected override void OnAppearing()
 		{

@@ -129,6 +129,7 @@ namespace JalriRio
                         await DisplayAlert("ERROR", "Ocurrió un problema al intentar conectar con nuestro servidor. Verifique su conexión a Internet.", "Ok");
 
                     }
+                    stopLoading();
                 }
                 else
                 {
@@ -148,8 +149,6 @@ namespace JalriRio
                 {
                     await DisplayAlert("ERROR", "Ocurrió un problema al intentar conectarse para ver el articulo online. Verifique su conexión a Internet.", "Ok");
                 }
-                // The loader is stopped on exception but not for an empty URL, so the spinner
-                // stays in that case.
                 stopLoading();
             }
         }

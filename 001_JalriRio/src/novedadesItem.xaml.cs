@@ -110,8 +110,7 @@ namespace JalriRio
                     src = DataParserController.getDataParserController().obtenerUrlItemNovedad(nov);
 
                 });
-                // An empty URL means the server could not be reached. In that branch the spinner
-                // keeps running.
+                // An empty URL means the server could not be reached.
                 if (src != "")
                 {
                     webView.Source = src;
@@ -125,6 +124,7 @@ namespace JalriRio
                     // the user has left stays silent.
                     if (PagesController.getPController().getLastPage() == this || PagesController.getPController().getCurrentNovedadItemPage()==this)
                     await this.DisplayAlert("ERROR", "Ocurrió un problema al intentar conectar con nuestro servidor. Verifique su conexión a Internet.", "Ok");
+                    stopLoading();
                 }
             }
             catch (Exception error)

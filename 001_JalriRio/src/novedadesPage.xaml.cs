@@ -22,9 +22,12 @@ namespace JalriRio
                 menuPage = PagesController.getPController().getNovMenuPage();
                 this.Title = "Novedades";
                 menuPage.Menu.SelectedItem = null;
-                // The handler is added every time this page is built, so a reused menu collects
-                // one handler per instance.
-                menuPage.Menu.ItemSelected += (sender, e) => NavigateTo(e.SelectedItem as MenuItemEmpresa, sender);
+                // A reused menu still holds the handler of the earlier instance it belongs to; that
+                // one is taken off, so a selection only navigates this page.
+                var anterior = menuPage.Parent as novedadesPage;
+                if (anterior != null)
+                    menuPage.Menu.ItemSelected -= anterior.menuItemSelected;
+                menuPage.Menu.ItemSelected += menuItemSelected;
                 // The shared menu page is detached first, since a page can have only one parent
                 // and it may already belong to an earlier instance.
                 menuPage.Parent = null;
@@ -48,6 +51,11 @@ namespace JalriRio
                 this.refresh();
 
             }
+        }
+
+        private void menuItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            NavigateTo(e.SelectedItem as MenuItemEmpresa, sender);
         }
 
         private void NavigateTo(MenuItemEmpresa menu, object sender)

@@ -95,7 +95,7 @@ namespace JalriRio.Droid
         }
 
         /// <summary>
-        /// The stored news date comes from ArchivosFechas.xml; a missing file or an empty
+        /// The stored news date comes from ArchivosFechas.xml; a missing or unreadable
         /// FechaXMLNovedades value falls back to DateTime.MinValue, which is sent to the service as
         /// is.
         /// </summary>
@@ -105,16 +105,15 @@ namespace JalriRio.Droid
             {
                 XDocument dispositivoXml = XDocument.Load(getPathFechas());
                 DateTime fecha;
-                // Element() returns null when Fechas or FechaXMLNovedades is absent, so the .Value
-                // read here throws NullReferenceException, which the FileNotFoundException handler
-                // does not catch.
+                // A missing file or element, or a date in another layout, throws here and falls back
+                // to DateTime.MinValue below, so the index is downloaded again and its date rewritten.
                 if (dispositivoXml.Element("Fechas").Element("FechaXMLNovedades").Value != null && dispositivoXml.Element("Fechas").Element("FechaXMLNovedades").Value != "")
                     fecha = DateTime.ParseExact(dispositivoXml.Element("Fechas").Element("FechaXMLNovedades").Value,
                         "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                 else
                     fecha = DateTime.MinValue;
                 fechaDispositivo = fecha;
-            }catch(FileNotFoundException e)
+            }catch(Exception e)
             {
                 fechaDispositivo = DateTime.MinValue;
             }  
@@ -155,7 +154,7 @@ namespace JalriRio.Droid
             // Round-trips the file's last write time through "dd/MM/yyyy HH:mm:ss" to drop
             // sub-second precision, so the server compares whole seconds only; e.g. 10:15:30.842
             // becomes 10:15:30.
-            DateTime fechaDispositivo = DateTime.ParseExact(File.GetLastWriteTime(getPathDescargaManualXml()).ToString("dd/MM/yyyy HH:mm:ss"), "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+            DateTime fechaDispositivo = DateTime.ParseExact(File.GetLastWriteTime(getPathDescargaManualXml()).ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture), "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             DataParserController.getDataParserController().fechaManual = fechaDispositivo;
 
             FentevexWebService.FentevexWebService ws = new FentevexWebService.FentevexWebService();
@@ -260,16 +259,26 @@ namespace JalriRio.Droid
                 return;
 
             // descargarArchivo downloads the whole file before returning (this runs on a worker
-            // thread), so the index exists when the date below is saved and the start checks it.
-            descargarArchivo(xmlUrl, "IndiceNovedades.xml");
-            DateTime fechaX = ws.getFechaNovedades();
+            // thread). The date below is saved only when the index arrived and the date could be
+            // read, so otherwise the next start downloads the index again.
+            if (!descargarArchivo(xmlUrl, "IndiceNovedades.xml"))
+                return;
+            DateTime fechaX;
+            try
+            {
+                fechaX = ws.getFechaNovedades();
+            }
+            catch (Exception e)
+            {
+                return;
+            }
             try { 
                 XDocument archivosFechasXml = XDocument.Load(getPathFechas());
                 // Adds FechaXMLNovedades when it is missing so the assignment below always has an
                 // element to write to; this relies on the Fechas root already existing.
                 if (archivosFechasXml.Element("Fechas").Element("FechaXMLNovedades") == null)
-                    archivosFechasXml.Element("Fechas").Add(new XElement("FechaXMLNovedades", fechaX.ToString("dd/MM/yyyy HH:mm:ss")));
-                archivosFechasXml.Element("Fechas").Element("FechaXMLNovedades").Value = fechaX.ToString("dd/MM/yyyy HH:mm:ss");
+                    archivosFechasXml.Element("Fechas").Add(new XElement("FechaXMLNovedades", fechaX.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture)));
+                archivosFechasXml.Element("Fechas").Element("FechaXMLNovedades").Value = fechaX.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                 guardarArchivoXml(getPathFechas(), archivosFechasXml);
             }
             catch (FileNotFoundException e)
@@ -352,9 +361,10 @@ namespace JalriRio.Droid
 
         /// <summary>
         /// Each call replaces the shared webClient field and waits for the whole file, so callers
-        /// must be off the UI thread.
+        /// must be off the UI thread. The file is written only once all of it arrived, so a failed
+        /// download keeps the previous copy; the result says whether it arrived.
         /// </summary>
-        private async void descargarArchivo(string url, string fileName)
+        private bool descargarArchivo(string url, string fileName)
         {
             string dir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
             string downloadtPath = fileName;
@@ -368,7 +378,8 @@ namespace JalriRio.Droid
             try
             {
                 // Any failure of the request or the transfer is caught here.
-                webClient.DownloadFile(uri, pathFile);//guardar archivo
+                File.WriteAllBytes(pathFile, webClient.DownloadData(uri));//guardar archivo
+                return true;
             }
             catch (Exception e)
             {
@@ -384,6 +395,7 @@ namespace JalriRio.Droid
                         PagesController.getPController().getLastPage().DisplayAlert("Descarga", "Error al descargar. Verifique su conexión a Internet.", "Ok");
                     }
                 });
+                return false;
             }
         }
 

@@ -57,7 +57,7 @@ namespace JalriRio.Droid.Services
                 localPath = Path.Combine(pathMan, articulo.titulo);
                 comprobarRuta(pathMan, localPath);
                 stripPath = Path.GetDirectoryName(archivo);
-                stripPath = stripPath.Replace("http:/", "http://");
+                stripPath = stripPath.Replace("http:/", "http://").Replace("https:/", "https://");
             }
             else
             {

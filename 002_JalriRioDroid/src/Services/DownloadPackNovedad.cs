@@ -32,7 +32,7 @@ namespace JalriRio.Droid.Services
                 localPath = Path.Combine(pathMan, articulo.titulo);
                 comprobarRuta(pathMan, localPath);
                 stripPath = Path.GetDirectoryName(archivo);
-                stripPath = stripPath.Replace("http:/", "http://");
+                stripPath = stripPath.Replace("http:/", "http://").Replace("https:/", "https://");
             }
             else
             {
@@ -90,7 +90,7 @@ namespace JalriRio.Droid.Services
                     return;
                 }
             }
-            else if (PagesController.getPController().getCurrentNovedadItemPage() != null)
+            if (PagesController.getPController().getCurrentNovedadItemPage() != null)
             {
                 novedadesItem novPage = PagesController.getPController().getCurrentNovedadItemPage();
                 if (novPage.nov.id == articulo.id)
