@@ -48,7 +48,7 @@ namespace JalriRio.Tests
             // Opened again with the server gone, it comes from disk.
             Environment.SetEnvironmentVariable("FENTEVEX_CONTENIDO", Path.Combine(Path.GetTempPath(), "sin-servidor"));
             Volver();
-            Tocar(Elemento<ListView>(Pagina<manualesPage>(), "listView2"), i => ((Nodo)i).titulo == "Política de calidad");
+            Tocar(Elemento<ListView>(Pagina<manualesPage>(), "listViewManual"), i => ((Nodo)i).titulo == "Política de calidad");
             pagina = Pagina<manualItemPage>();
             Assert.IsType<HtmlWebViewSource>(Fuente(VistaWeb<ManualItemWebView>(pagina)));
             Assert.DoesNotContain(Host.Dialogos, d => d.Contains("ERROR"));

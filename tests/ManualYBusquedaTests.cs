@@ -18,7 +18,7 @@ namespace JalriRio.Tests
         {
             Iniciar();
             Tocar(Elemento<View>(Pagina<menuInicioPage>(), "iconMan"));
-            var lista = Elemento<ListView>(Pagina<manualesPage>(), "listView2");
+            var lista = Elemento<ListView>(Pagina<manualesPage>(), "listViewManual");
             Assert.Equal(new[] { "Política de calidad", "2 Gestión de procesos", "3 Mejora continua" }, Filas(lista));
 
             Tocar(lista, i => ((Nodo)i).titulo == "Gestión de procesos");

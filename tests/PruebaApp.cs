@@ -138,7 +138,7 @@ namespace JalriRio.Tests
         protected static manualItemPage AbrirArticuloManual(params string[] ruta)
         {
             Tocar(Elemento<View>(Pagina<menuInicioPage>(), "iconMan"));
-            var lista = Elemento<ListView>(Pagina<manualesPage>(), "listView2");
+            var lista = Elemento<ListView>(Pagina<manualesPage>(), "listViewManual");
             foreach (string titulo in ruta)
                 Tocar(lista, i => ((Nodo)i).titulo == titulo);
             return Pagina<manualItemPage>();

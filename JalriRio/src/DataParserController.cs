@@ -141,11 +141,11 @@ namespace JalriRio
 				XDocument docVistos = XDocument.Load (pathVistos);
 			}catch(FileNotFoundException)
 			{
-				XElement xEmpresasV = new XElement ("VistosManual");
-				XElement xEmpresasFechasV = new XElement ("VistosNovedades");
+				XElement xVistosManual = new XElement ("VistosManual");
+				XElement xVistosNovedades = new XElement ("VistosNovedades");
 				XDocument doc = new XDocument(
 					new XElement("Vistos",
-						xEmpresasV,xEmpresasFechasV));
+						xVistosManual,xVistosNovedades));
 				DependencyService.Get<IFentevexDescargasService> ().guardarArchivoXml (pathVistos, doc);
 			}
 		}
@@ -156,11 +156,11 @@ namespace JalriRio
 				XDocument docFavoritos = XDocument.Load (pathFavoritos);
 			}catch(FileNotFoundException)
 			{
-				XElement xEmpresasF = new XElement ("FavoritosManual");
-				XElement xEmpresasFechasF = new XElement ("FavoritosNovedades");
+				XElement xFavoritosManual = new XElement ("FavoritosManual");
+				XElement xFavoritosNovedades = new XElement ("FavoritosNovedades");
 				XDocument doc = new XDocument(
 					new XElement("Favoritos",
-						xEmpresasF,xEmpresasFechasF)
+						xFavoritosManual,xFavoritosNovedades)
 				);
 				DependencyService.Get<IFentevexDescargasService> ().guardarArchivoXml (pathFavoritos, doc);
 			}
@@ -173,11 +173,11 @@ namespace JalriRio
 				XDocument docDescargados = XDocument.Load (pathDescargados);
 			}catch(FileNotFoundException)
 			{
-				XElement xEmpresasD = new XElement ("DescargadosManual");
-				XElement xEmpresasFechasD = new XElement ("DescargadosNovedades");
+				XElement xDescargadosManual = new XElement ("DescargadosManual");
+				XElement xDescargadosNovedades = new XElement ("DescargadosNovedades");
 				XDocument doc = new XDocument(
 					new XElement("Descargados",
-						xEmpresasD,xEmpresasFechasD)
+						xDescargadosManual,xDescargadosNovedades)
 				);
 				DependencyService.Get<IFentevexDescargasService> ().guardarArchivoXml (pathDescargados, doc);
 			}
@@ -217,7 +217,7 @@ namespace JalriRio
 						// Tries the current news page first and falls back to the last page if
 						// that cast or call throws.
 						try{
-							await ((Page)(PagesController.getPController().getCurrentNovedadItemPage())).DisplayAlert("Indice", "No se pudieron comprobar las actualizaciones disponibles.", "Ok");
+							await PagesController.getPController().getCurrentNovedadItemPage().DisplayAlert("Indice", "No se pudieron comprobar las actualizaciones disponibles.", "Ok");
 						}catch(Exception){
 							await PagesController.getPController().getLastPage().DisplayAlert("Indice", "No se pudieron comprobar las actualizaciones disponibles.", "Ok");	
 						}
@@ -376,16 +376,15 @@ namespace JalriRio
 			//busco el nodo item especifico en el XML
 			try{
 				XDocument xDoc = XDocument.Load (pathManual);
-				IEnumerable <XElement> oNodoItemXML=xDoc.Descendants ("Item").Where (x => Convert.ToInt32 (x.Element ("Id").Value) == id);
-				XElement oNodoItemXML2 = oNodoItemXML.FirstOrDefault ();
-				if(oNodoItemXML2==null)
+				XElement oNodoItemXML = xDoc.Descendants ("Item").Where (x => Convert.ToInt32 (x.Element ("Id").Value) == id).FirstOrDefault ();
+				if(oNodoItemXML==null)
 				{
 					return null;
 				}
 				// Walks up from the item's parent to the child of the root, adding each folder
 				// title in front. For an item under folders A then B the path is "A>B>" and it is
 				// put before the summary.
-				XElement actual = oNodoItemXML2.Parent;
+				XElement actual = oNodoItemXML.Parent;
 				string rutaParcial = "";
 				while (actual.Parent !=null) {
 					rutaParcial = actual.Element ("Titulo").Value + ">" + rutaParcial;
@@ -393,8 +392,8 @@ namespace JalriRio
 				}
 				// Level 0 is used here because the item is not placed in the tree; the path
 				// already sits in the summary.
-				NodoItem nNodoItem = new NodoItem (id, Convert.ToInt32(oNodoItemXML2.Element ("Orden").Value),0, oNodoItemXML2.Element ("Titulo").Value, rutaParcial+oNodoItemXML2.Element ("Copete").Value,
-					oNodoItemXML2.Element("FechaAgregado").Value);
+				NodoItem nNodoItem = new NodoItem (id, Convert.ToInt32(oNodoItemXML.Element ("Orden").Value),0, oNodoItemXML.Element ("Titulo").Value, rutaParcial+oNodoItemXML.Element ("Copete").Value,
+					oNodoItemXML.Element("FechaAgregado").Value);
 				loadFavorito (nNodoItem);
 				loadVisto (nNodoItem);
 				loadDescargado (nNodoItem); 
@@ -412,16 +411,15 @@ namespace JalriRio
 			//busco la novedad especifica en el XML
 			try{
 				XDocument xDoc = XDocument.Load (pathNovedades);
-				IEnumerable <XElement> oNovedadXML=xDoc.Descendants ("Novedad").Where (x => Convert.ToInt32 (x.Element ("Id").Value) == id);
-				XElement oNovedadXML2 = oNovedadXML.FirstOrDefault ();
-				if (oNovedadXML2 == null) {
+				XElement oNovedadXML = xDoc.Descendants ("Novedad").Where (x => Convert.ToInt32 (x.Element ("Id").Value) == id).FirstOrDefault ();
+				if (oNovedadXML == null) {
 					return null;
 				}
 				// Takes the icon of the enclosing company; a news item outside any company gives
 				// null and throws here.
-				string icon=oNovedadXML2.Ancestors ("Empresa").Elements ("Icon").FirstOrDefault ().Value;
-				NovedadHistorial nNovedadItem = new NovedadHistorial (id, oNovedadXML2.Element ("Titulo").Value, oNovedadXML2.Element ("Copete").Value,
-					oNovedadXML2.Element ("FechaAgregado").Value,icon);
+				string icon=oNovedadXML.Ancestors ("Empresa").Elements ("Icon").FirstOrDefault ().Value;
+				NovedadHistorial nNovedadItem = new NovedadHistorial (id, oNovedadXML.Element ("Titulo").Value, oNovedadXML.Element ("Copete").Value,
+					oNovedadXML.Element ("FechaAgregado").Value,icon);
 				loadFavorito (nNovedadItem);
 				loadVisto (nNovedadItem); 
 				loadDescargado (nNovedadItem);
@@ -605,11 +603,11 @@ namespace JalriRio
 		{
 			try{
 				XDocument docSettings = XDocument.Load (pathSettings);
-				XElement MBDescargasX = docSettings.Descendants ("Settings").Elements(setting).FirstOrDefault();
+				XElement settingX = docSettings.Descendants ("Settings").Elements(setting).FirstOrDefault();
 				// A missing element gives null here and throws NullReferenceException, which this
 				// method does not catch; an empty string is returned only when the file was
 				// missing and has just been created.
-				return MBDescargasX.Value.ToString();
+				return settingX.Value;
 			}catch (FileNotFoundException){
 				this.crearArchivoSettings ();
 				return "";
@@ -704,18 +702,18 @@ namespace JalriRio
 			//Veo si esta o no descargo el articulo asociado a la novedad 
 			try{
 				XDocument docDescargados = XDocument.Load (pathDescargados);
-				XElement idVisto;
+				XElement idDescargado;
 				try{
 					//Comprobar si es de Manual o Novedades
 					if(art.GetType() == typeof(NodoItem)){
 						NodoItem nodo = (NodoItem)art;
-						idVisto = docDescargados.Descendants ("DescargadosManual").Elements ("Articulo").Elements("Id").Where (x => Convert.ToInt32 (x.Value) == nodo.id).FirstOrDefault ();	
+						idDescargado = docDescargados.Descendants ("DescargadosManual").Elements ("Articulo").Elements("Id").Where (x => Convert.ToInt32 (x.Value) == nodo.id).FirstOrDefault ();	
 					}else{
 						Novedad nov = (Novedad)art;
-						idVisto = docDescargados.Descendants ("DescargadosNovedades").Elements ("Articulo").Elements("Id").Where (x => Convert.ToInt32 (x.Value) == nov.id).FirstOrDefault ();	
+						idDescargado = docDescargados.Descendants ("DescargadosNovedades").Elements ("Articulo").Elements("Id").Where (x => Convert.ToInt32 (x.Value) == nov.id).FirstOrDefault ();	
 					}
-					if (idVisto != null) {
-						XElement fechaDescarga = idVisto.Parent.Element ("FechaAgregado");
+					if (idDescargado != null) {
+						XElement fechaDescarga = idDescargado.Parent.Element ("FechaAgregado");
 						// Both dates must be in exact "dd/MM/yyyy HH:mm:ss" form with the current
 						// culture; if the article date is later than the stored download date the
 						// local copy is flagged for update, but it still counts as downloaded.
@@ -780,8 +778,6 @@ namespace JalriRio
 				//De Manual
 				if (art is NodoItem) {
 					NodoItem nodo = (NodoItem)art;
-					// This value is never used; the Where below does the matching.
-					XElement idFav =docFavoritos.Descendants("FavoritosManual").Elements("Id").FirstOrDefault();
 					docFavoritos.Descendants ("FavoritosManual").Elements ("Id").Where (x => Convert.ToInt32 (x.Value) == nodo.id).Remove ();
 					PagesController.getPController ().setRequiresRefreshManual ();
 				} else {

@@ -103,8 +103,8 @@ namespace JalriRio
                 visto = true;
                 XElement idElement = new XElement("Id", id.ToString());
                 XElement dateVisto = new XElement("FechaVisto", fechaVisto.ToString());
-                XElement elem2 = new XElement("Articulo", idElement, dateVisto);
-                doc.Element("Vistos").Element("VistosManual").Add(elem2);
+                XElement articuloElement = new XElement("Articulo", idElement, dateVisto);
+                doc.Element("Vistos").Element("VistosManual").Add(articuloElement);
             } else
             {
                 elem.Parent.Element("FechaVisto").Value = fechaVisto.ToString();

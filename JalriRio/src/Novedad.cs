@@ -86,8 +86,8 @@ namespace JalriRio
                 esNovedad = false;
                 XElement idElement = new XElement("Id", id.ToString());
                 XElement dateVisto = new XElement("FechaVisto", fechaVisto.ToString());
-                XElement elem2 = new XElement("Articulo", idElement, dateVisto);
-                doc.Element("Vistos").Element("VistosNovedades").Add(elem2);
+                XElement articuloElement = new XElement("Articulo", idElement, dateVisto);
+                doc.Element("Vistos").Element("VistosNovedades").Add(articuloElement);
             } else
             {
                 elem.Parent.Element("FechaVisto").Value = fechaVisto.ToString();

@@ -81,13 +81,11 @@ namespace JalriRio
             // novedadesPage or earlier set to one by onNovedadesClick.
             novedadesPage nPage = novedadesPage as novedadesPage;
 
-            MenuItemEmpresa mItem;
             foreach(MenuItemEmpresa item in nPage.menuPage.Menu.ItemsSource)
             {
                 if (item.Empresa != null && item.Empresa.nombre == emp.nombre)
                 {
-                    mItem = item;
-                    nPage.menuPage.Menu.SelectedItem = mItem;
+                    nPage.menuPage.Menu.SelectedItem = item;
                     break;
                 }
             }
@@ -148,16 +146,7 @@ namespace JalriRio
         /// </summary>
         public novedadesMenuPage getNovMenuPage ()
         {
-            ListView menu;
-            try
-            {
-                // If the cast to MenuListView throws, the catch falls back to the plain Menu so
-                // that menu is still assigned.
-                menu = (MenuListView)(object)novMenuPage.Menu;
-            } catch (Exception e)
-            {
-                menu = novMenuPage.Menu;
-            }
+            ListView menu = novMenuPage.Menu;
             
             // Assumes ItemsSource is a List<MenuItemEmpresa>; any other type makes the cast yield
             // null and this line throw.

@@ -10,7 +10,7 @@ namespace JalriRio
 	{
 		public ContainerPrincipio containerPpio;
 		public ContainerMedio containerMedio;
-		public Image imgManual;
+		public Image imgNovedad;
 		public Label titulo, desc;
 		public Image iconEmpresa;
 		public Image imgCheckBox;
@@ -28,7 +28,7 @@ namespace JalriRio
 			this.Children.Add (containerPpio);
 			this.Children.Add (containerMedio);
 
-			imgManual = new Image { 
+			imgNovedad = new Image { 
 				Aspect = Aspect.AspectFit,
 				HeightRequest = 30,
 				WidthRequest = 30,
@@ -76,7 +76,7 @@ namespace JalriRio
 			iconEmpresa.SetBinding (Image.SourceProperty, "iconEmp");
 
 			containerPpio.WidthRequest = 50;
-			containerPpio.Children.Add (imgManual);
+			containerPpio.Children.Add (imgNovedad);
 
 			// Only selection mode shows the checkbox under the news icon.
 			if (modoSel) {

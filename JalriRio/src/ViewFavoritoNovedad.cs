@@ -11,7 +11,7 @@ namespace JalriRio
         public ContainerPrincipio containerPpio;
         public ContainerMedio containerMedio;
 
-        public Image imgManual;
+        public Image imgNovedad;
         public Label titulo;
         public Label desc;
         public Image iconEmpresa;
@@ -35,7 +35,7 @@ namespace JalriRio
             Children.Add(containerMedio);
             
 
-            imgManual = new Image
+            imgNovedad = new Image
             {
                 Aspect = Aspect.AspectFit,
                 HeightRequest = 30,
@@ -85,7 +85,7 @@ namespace JalriRio
             iconEmpresa.SetBinding(Image.SourceProperty, "iconEmp");
 
             containerPpio.WidthRequest = 50;
-            containerPpio.Children.Add(imgManual);
+            containerPpio.Children.Add(imgNovedad);
             if (modoSel)
             {
                 containerPpio.Children.Add(imgCheckBox);

@@ -10,7 +10,7 @@ namespace JalriRio
     {
         public ContainerPrincipio containerPpio;
         public ContainerMedio containerMedio;
-        public Image imgManual;
+        public Image imgNovedad;
         public Label titulo;
         public Label desc;
         public Image iconEmpresa;
@@ -27,13 +27,13 @@ namespace JalriRio
             this.Children.Clear();
             this.Children.Add(containerPpio);
             this.Children.Add(containerMedio);
-            imgManual = new Image { Aspect = Aspect.AspectFit, HeightRequest = 40, WidthRequest = 40, VerticalOptions = LayoutOptions.CenterAndExpand };
-            imgManual.Source = "imgNovedad.png";
+            imgNovedad = new Image { Aspect = Aspect.AspectFit, HeightRequest = 40, WidthRequest = 40, VerticalOptions = LayoutOptions.CenterAndExpand };
+            imgNovedad.Source = "imgNovedad.png";
 
             titulo = new Label { Style = (Style)Application.Current.Resources["txtTitulo"], TextColor = Color.Black, VerticalOptions = LayoutOptions.CenterAndExpand };
             titulo.SetBinding(Label.TextProperty, "titulo");
 
-            // Unlike the manual row this label has no right margin; containerT's padding gives
+            // Unlike the manual row this label has no right margin; containerDesc's padding gives
             // that space instead.
             desc = new Label { Style = (Style)Application.Current.Resources["txtDescripcion"], HorizontalOptions = LayoutOptions.StartAndExpand, VerticalOptions = LayoutOptions.StartAndExpand};
             desc.SetBinding(Label.TextProperty, "desc");
@@ -46,18 +46,18 @@ namespace JalriRio
             fechaVisto.SetBinding(Label.TextProperty, new Binding("fechaVisto", converter: new fechaVistoConverter()));
            
             containerPpio.WidthRequest = 50;
-            containerPpio.Children.Add(imgManual);
-            ContainerMedioHorizontal containerT = new ContainerMedioHorizontal();
-            ContainerMedioHorizontal containerTit = new ContainerMedioHorizontal();
-            containerTit.Children.Add(titulo);
-            containerTit.Children.Add(fechaVisto);
+            containerPpio.Children.Add(imgNovedad);
+            ContainerMedioHorizontal containerDesc = new ContainerMedioHorizontal();
+            ContainerMedioHorizontal containerTitulo = new ContainerMedioHorizontal();
+            containerTitulo.Children.Add(titulo);
+            containerTitulo.Children.Add(fechaVisto);
             // Right padding keeps the icon off the row edge, as the date label's margin does in
             // the title row.
-            containerT.Padding = new Thickness(0,0,10,0);
-            containerT.Children.Add(desc);            
-            containerT.Children.Add(iconEmpresa);
-            containerMedio.Children.Add(containerTit);
-            containerMedio.Children.Add(containerT);
+            containerDesc.Padding = new Thickness(0,0,10,0);
+            containerDesc.Children.Add(desc);            
+            containerDesc.Children.Add(iconEmpresa);
+            containerMedio.Children.Add(containerTitulo);
+            containerMedio.Children.Add(containerDesc);
 
         }
     }

@@ -79,7 +79,7 @@ namespace JalriRio
             if (o is NodoDesplegable)
             {
                 var mynode = (NodoDesplegable)o;
-                nodoDespView = new ViewNodoDesp((NodoDesplegable)mynode);
+                nodoDespView = new ViewNodoDesp(mynode);
                 View = nodoDespView;
                 // Level-1 sections use a different background converter from deeper levels; both
                 // key off expandido.

@@ -87,8 +87,7 @@ namespace JalriRio
 		private void sliderValueChanged (object sender, ValueChangedEventArgs e)
 		{
 			double value = Math.Round(e.NewValue, 1);
-			String stringaux = value.ToString();
-			labelSlider.Text = stringaux + " MB";
+			labelSlider.Text = value.ToString() + " MB";
 			// Stores the value rounded to one decimal, matching the label; it is only saved on
 			// OnDisappearing.
 			DataParserController.getDataParserController().setMBDescargas(Math.Round(e.NewValue,1));

@@ -14,7 +14,6 @@ namespace JalriRio
 		Label labelSlider;
 		Label labelEjemplo;
 		Double ejemploSize;
-		String stringAux;
 
 		public ajustesTipografiaPage()
 		{
@@ -25,8 +24,7 @@ namespace JalriRio
 
 			sliderTipografia.ValueChanged += (sender, e) => {
 				double value = Math.Round(e.NewValue);
-				stringAux = obtenerRepresentacionSlider(value);
-				labelSlider.Text = stringAux;
+				labelSlider.Text = obtenerRepresentacionSlider(value);
 				labelEjemplo.FontSize = ejemploSize;
 				// Rounds to whole steps so only 0, 1 or 2 is stored; it is saved on
 				// OnDisappearing.
@@ -51,7 +49,7 @@ namespace JalriRio
 		/// </summary>
 		private String obtenerRepresentacionSlider(double aux)
 		{
-			stringAux = "";
+			String stringAux = "";
 			// Any value outside 0 to 2 falls back to "Normal" at 16, e.g. a rounded 3 shows
 			// "Normal".
 			switch (Convert.ToInt32(aux))

@@ -1,8 +1,6 @@
 using System;
 using Xamarin.Forms;
 
-using Xamarin.Forms;
-
 namespace JalriRio
 {
 	public partial class ayudaPage : ContentPage

@@ -135,7 +135,7 @@ namespace JalriRio
             //quitar todo de la toolbar
             this.ToolbarItems.Clear();
 
-            ToolbarItem item = new ToolbarItem
+            ToolbarItem itemDesactivarSeleccion = new ToolbarItem
             {
                 Icon = "iconSelectionOn.png",
                 Priority = 2,
@@ -146,9 +146,9 @@ namespace JalriRio
                     salirModoSeleccion();
                 })
             };
-            this.ToolbarItems.Add(item);
+            this.ToolbarItems.Add(itemDesactivarSeleccion);
 
-            ToolbarItem item2 = new ToolbarItem
+            ToolbarItem itemEliminar = new ToolbarItem
             {
                 Icon = "iconBorrar.png",
                 Priority = 1,
@@ -159,9 +159,9 @@ namespace JalriRio
                     borrarClick();
                 })
             };
-            this.ToolbarItems.Add(item2);
+            this.ToolbarItems.Add(itemEliminar);
 
-            ToolbarItem itemSel1 = new ToolbarItem
+            ToolbarItem itemTodos = new ToolbarItem
             {
                 Order = ToolbarItemOrder.Secondary,
                 Text = "Todos",
@@ -171,7 +171,7 @@ namespace JalriRio
                 })
             };
 
-            ToolbarItem itemSel2 = new ToolbarItem
+            ToolbarItem itemNinguno = new ToolbarItem
             {
                 Order = ToolbarItemOrder.Secondary,
                 Text = "Ninguno",
@@ -181,7 +181,7 @@ namespace JalriRio
                 })
             };
 
-            ToolbarItem itemSel3 = new ToolbarItem
+            ToolbarItem itemCancelar = new ToolbarItem
             {
                 Order = ToolbarItemOrder.Secondary,
                 Text = "Cancelar",
@@ -195,21 +195,21 @@ namespace JalriRio
             // priorities decide their order in the secondary menu.
             if (Device.OS == TargetPlatform.iOS)
             {
-                itemSel3.Priority = 1;
-                itemSel1.Priority = 2;
-                itemSel2.Priority = 3;
+                itemCancelar.Priority = 1;
+                itemTodos.Priority = 2;
+                itemNinguno.Priority = 3;
             }
             else
             {
-                itemSel1.Priority = 1;
-                itemSel2.Priority = 2;
-                itemSel3.Priority = 3;
+                itemTodos.Priority = 1;
+                itemNinguno.Priority = 2;
+                itemCancelar.Priority = 3;
 
             }
 
-            this.ToolbarItems.Add(itemSel1);
-            this.ToolbarItems.Add(itemSel2);
-            this.ToolbarItems.Add(itemSel3);
+            this.ToolbarItems.Add(itemTodos);
+            this.ToolbarItems.Add(itemNinguno);
+            this.ToolbarItems.Add(itemCancelar);
 
             if(Device.OS == TargetPlatform.iOS)
             {
@@ -224,7 +224,7 @@ namespace JalriRio
         {
             this.ToolbarItems.Clear();
 
-            ToolbarItem item3 = new ToolbarItem
+            ToolbarItem itemActivarSeleccion = new ToolbarItem
             {
                 Icon = "iconSelectionOff.png",
                 Priority = 1,
@@ -235,7 +235,7 @@ namespace JalriRio
                     modoSelClick();
                 })
             };
-            this.ToolbarItems.Add(item3);
+            this.ToolbarItems.Add(itemActivarSeleccion);
 
             this.Title = "Favoritos";
             if (Device.OS == TargetPlatform.iOS)

@@ -20,7 +20,7 @@ namespace JalriRio
 
             NavigationPage.SetBackButtonTitle(this, "");
             BindManual();
-            this.listView2.ItemTemplate = new DataTemplate(typeof(ViewManualCell));
+            this.listViewManual.ItemTemplate = new DataTemplate(typeof(ViewManualCell));
             SBarManual.SearchButtonPressed += SBarManual_SearchButtonPressed;
 
             SBarManual.TextColor = Color.Black;
@@ -45,12 +45,12 @@ namespace JalriRio
 
                 if (nodos == null)
                 {
-                    this.listView2.IsVisible = false;
+                    this.listViewManual.IsVisible = false;
                     this.DisplayAlert("Error", "Ocurrió un problema al obtener el índice del manual. Verifique su conexión a Internet y reinicie la aplicación para actualizar. En caso de persistir: Cierre la APP, dirijase a Configuración > Aplicaciones > Fentevex Manual de Calidad y borre los datos de la APP.", "Ok");
                 }
                 else
                 {
-                    this.listView2.IsVisible = true;
+                    this.listViewManual.IsVisible = true;
                 }
             }
             catch (IOException)
@@ -94,7 +94,7 @@ namespace JalriRio
                 
             }
             
-            this.listView2.ItemTemplate = new DataTemplate(typeof(ViewManualCell));
+            this.listViewManual.ItemTemplate = new DataTemplate(typeof(ViewManualCell));
         }
 
         public void OnItemTapped(object sender, ItemTappedEventArgs e)
@@ -146,7 +146,7 @@ namespace JalriRio
                     // the new expand state.
                     if (Device.OS == TargetPlatform.iOS)
                     {
-                        this.listView2.ItemTemplate = new DataTemplate(typeof(ViewManualCell));
+                        this.listViewManual.ItemTemplate = new DataTemplate(typeof(ViewManualCell));
                     }
                 }
 
@@ -212,7 +212,7 @@ namespace JalriRio
             {
                 this.nodos = DataParserController.getDataParserController().obtenerIndiceManual();
                 this.BindingContext = this.nodos;
-                this.listView2.ItemTemplate = new DataTemplate(typeof(ViewManualCell));
+                this.listViewManual.ItemTemplate = new DataTemplate(typeof(ViewManualCell));
 
                 requiresRefresh = false;
             }

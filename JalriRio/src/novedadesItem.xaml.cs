@@ -232,7 +232,7 @@ namespace JalriRio
                 {
                     // Not awaited, so the flag reset and the article load go ahead while the alert
                     // is up.
-                    var task = DisplayAlert("ARTICULO ACTUALIZADO", "El articulo se actualizo exitosamente.", "OK");
+                    DisplayAlert("ARTICULO ACTUALIZADO", "El articulo se actualizo exitosamente.", "OK");
                     nov.necesitaActualizarDescarga = false;
                 }
                 // Saved as downloaded only on full success; a partial download still shows what

@@ -60,9 +60,9 @@ namespace JalriRio
 
         private void NavigateTo(MenuItemEmpresa menu, object sender)
         {
-            foreach (MenuItemEmpresa menu1 in ((MenuListView)this.menuPage.Menu).ItemsSource)
+            foreach (MenuItemEmpresa item in this.menuPage.Menu.ItemsSource)
             {
-                menu1.backgroundColor = Color.Transparent;
+                item.backgroundColor = Color.Transparent;
             }
 
             if (menu != null)
