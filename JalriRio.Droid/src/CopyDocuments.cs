@@ -41,13 +41,13 @@ namespace JalriRio.Droid
         /// Copies each file under assetFolder to Descargas/destination/assetFolder; the target
         /// folder must already exist.
         /// </summary>
-        static void copyFilesFromAssets(string assetFolder, string detinationFolder)
+        static void copyFilesFromAssets(string assetFolder, string destinationFolder)
         {
             var folder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "Descargas");
 
             foreach (var file in Android.App.Application.Context.Assets.List(assetFolder))
             {
-                var fileName = Path.Combine(folder, detinationFolder, assetFolder, file);
+                var fileName = Path.Combine(folder, destinationFolder, assetFolder, file);
 
                 // Existing files are never overwritten, so a changed asset with the same name
                 // keeps the old copy.

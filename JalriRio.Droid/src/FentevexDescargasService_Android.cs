@@ -36,28 +36,28 @@ namespace JalriRio.Droid
 
         public void crearCarpetaDescargas()
         {
-            string dir1 = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Descargas");
+            string dirDescargas = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Descargas");
 
             try
             {
-                if (!Directory.Exists(dir1))
+                if (!Directory.Exists(dirDescargas))
                 {
-                    System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Descargas"));
+                    System.IO.Directory.CreateDirectory(dirDescargas);
                 }
-                if (!Directory.Exists(System.IO.Path.Combine(dir1, "Manual")))
+                if (!Directory.Exists(System.IO.Path.Combine(dirDescargas, "Manual")))
                 {
-                    System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir1, "Manual"));
+                    System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dirDescargas, "Manual"));
                 }
-                if (!Directory.Exists(System.IO.Path.Combine(dir1, "Novedades")))
+                if (!Directory.Exists(System.IO.Path.Combine(dirDescargas, "Novedades")))
                 {
-                    System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir1, "Novedades"));
+                    System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dirDescargas, "Novedades"));
                 }
             }
             catch (DirectoryNotFoundException e)
             {
-                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Descargas"));
-                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir1, "Manual"));
-                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir1, "Novedades"));
+                System.IO.Directory.CreateDirectory(dirDescargas);
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dirDescargas, "Manual"));
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dirDescargas, "Novedades"));
             }
 
             // Copies the stylesheets only after the folder tree exists, since they are written
@@ -71,13 +71,13 @@ namespace JalriRio.Droid
         /// </summary>
         private void crearCarpetaId(int id, string MoN)
         {
-            string dir1 = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Descargas", MoN, id.ToString());
+            string dirId = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Descargas", MoN, id.ToString());
 
-            if (Directory.Exists(dir1))
+            if (Directory.Exists(dirId))
                 return;
             
-            System.IO.Directory.CreateDirectory(dir1);
-            System.IO.Directory.CreateDirectory(Path.Combine(dir1, "Images"));
+            System.IO.Directory.CreateDirectory(dirId);
+            System.IO.Directory.CreateDirectory(Path.Combine(dirId, "Images"));
         }
 
         public void cerrarAPP() {
@@ -204,7 +204,7 @@ namespace JalriRio.Droid
                 Device.BeginInvokeOnMainThread( () => {
                     try
                     {
-                        Page currentPage = (Page)PagesController.getPController().getCurrentNovedadItemPage();
+                        Page currentPage = PagesController.getPController().getCurrentNovedadItemPage();
                         currentPage.DisplayAlert("Indice", "Error al descargar el índice. Verifique su conexión a Internet.", "Ok");
                     }
                     catch(Exception ext)
@@ -244,7 +244,7 @@ namespace JalriRio.Droid
                 Device.BeginInvokeOnMainThread(() => {
                     try
                     {
-                        Page currentPage = (Page)PagesController.getPController().getCurrentNovedadItemPage();
+                        Page currentPage = PagesController.getPController().getCurrentNovedadItemPage();
                         currentPage.DisplayAlert("Indice", "Error al descargar el índice. Verifique su conexión a Internet.", "Ok");
                     }
                     catch (Exception ext)
@@ -367,8 +367,7 @@ namespace JalriRio.Droid
         private bool descargarArchivo(string url, string fileName)
         {
             string dir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            string downloadtPath = fileName;
-            string pathFile = Path.Combine(dir, downloadtPath);
+            string pathFile = Path.Combine(dir, fileName);
 
             webClient = new WebClient();
             Uri uri = new Uri(url);
@@ -386,7 +385,7 @@ namespace JalriRio.Droid
                 Device.BeginInvokeOnMainThread(() => {
                     try
                     {
-                        Page currentPage = (Page)PagesController.getPController().getCurrentNovedadItemPage();
+                        Page currentPage = PagesController.getPController().getCurrentNovedadItemPage();
                         currentPage.DisplayAlert("Descarga", "Error al descargar. Verifique su conexión a Internet.", "Ok");
                         
                     }
@@ -424,9 +423,9 @@ namespace JalriRio.Droid
             // Keeps only directories whose last path segment is all digits, which are the
             // per-article id folders. The css and Images folders are skipped as roots, while
             // Images inside an id folder is still counted by the recursive file scan.
-            List<string> direccions = Directory.EnumerateDirectories(getPathDescargas(), "*.*", SearchOption.AllDirectories).Where(f => Regex.IsMatch(f, @"[\\/]\d+$")).ToList();
+            List<string> directorios = Directory.EnumerateDirectories(getPathDescargas(), "*.*", SearchOption.AllDirectories).Where(f => Regex.IsMatch(f, @"[\\/]\d+$")).ToList();
 
-            foreach(string dir in direccions) { 
+            foreach(string dir in directorios) { 
                 // The pattern is anchored at the end, so an id folder nested below another id
                 // folder would also match and its files would be counted twice.
                 List<string> files = Directory.EnumerateFiles(dir, "*.*", SearchOption.AllDirectories).ToList();
@@ -439,8 +438,8 @@ namespace JalriRio.Droid
             }
             // Integer division truncates toward zero, so anything under 1 MB reports 0; e.g.
             // 3,145,727 bytes gives 2.
-            tam /= Convert.ToInt64(1024);
-            tam /= Convert.ToInt64(1024);
+            tam /= 1024;
+            tam /= 1024;
 
             return tam;
         }
@@ -453,55 +452,47 @@ namespace JalriRio.Droid
         public string getPathDescargaManualXml()
         {
             string dir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            string downloadtPath = "IndiceManual.xml";
-            return Path.Combine(dir, downloadtPath);
+            return Path.Combine(dir, "IndiceManual.xml");
         }
 
         public string getPathDescargaNovedadesXml()
         {
             string dir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            string downloadtPath = "IndiceNovedades.xml";
-            return Path.Combine(dir, downloadtPath);
+            return Path.Combine(dir, "IndiceNovedades.xml");
         }
 
         public string getPathFechas()
         {
             string dir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            string downloadtPath = "ArchivosFechas.xml";
-            return Path.Combine(dir, downloadtPath);
+            return Path.Combine(dir, "ArchivosFechas.xml");
         }
 
         public string getPathFavoritos()
         {
             string dir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            string downloadtPath = "Favoritos.xml";
-            return Path.Combine(dir, downloadtPath);
+            return Path.Combine(dir, "Favoritos.xml");
         }
 
         public string getPathArticulosVistos()
         {
             string dir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            string downloadtPath = "ArticulosVistos.xml";
-            return Path.Combine(dir, downloadtPath);
+            return Path.Combine(dir, "ArticulosVistos.xml");
         }
 
         public string getPathDescargados()
         {
             string dir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            string downloadtPath = "Descargados.xml";
-            return Path.Combine(dir, downloadtPath);
+            return Path.Combine(dir, "Descargados.xml");
         }
 
         public string getPathSettings()
         {
             string dir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            string downloadtPath = "Settings.xml";
-            return Path.Combine(dir, downloadtPath);
+            return Path.Combine(dir, "Settings.xml");
         }
 
         public string getUrlItemManual(NodoItem nodo)
         {
-            string result = "";
             FentevexWebService.FentevexWebService webService = new FentevexWebService.FentevexWebService();
             webService.Timeout = 5000;
             FentevexWebService.AuthHeader header = new FentevexWebService.AuthHeader();
@@ -509,14 +500,11 @@ namespace JalriRio.Droid
             header.password = "<password>";
             webService.AuthHeaderValue = header;
 
-            result = webService.obtenerUrl(nodo.id, 0);
-            
-            return result;
+            return webService.obtenerUrl(nodo.id, 0);
         }
 
         public string getUrlItemNovedad(Novedad nov)
         {
-            string result = "";
             FentevexWebService.FentevexWebService webService = new FentevexWebService.FentevexWebService();
             webService.Timeout = 5000;
             FentevexWebService.AuthHeader header = new FentevexWebService.AuthHeader();
@@ -524,9 +512,7 @@ namespace JalriRio.Droid
             header.password = "<password>";
             webService.AuthHeaderValue = header;
 
-            result = webService.obtenerUrl(nov.id, 1);
-
-            return result;
+            return webService.obtenerUrl(nov.id, 1);
         }
 
         public int getIdArticuloFromUrl(string url, int MoN)
@@ -538,8 +524,7 @@ namespace JalriRio.Droid
             header.password = "<password>";
             webService.AuthHeaderValue = header;
 
-            int id = webService.obtenerIdArticuloFromUrl(url, MoN);
-            return id;
+            return webService.obtenerIdArticuloFromUrl(url, MoN);
         }
 
         public string getPathFileNodo(NodoItem nodo)
@@ -584,14 +569,13 @@ namespace JalriRio.Droid
             else
                 carpeta = "Novedades";
 
-            List<string> direccions = Directory.GetDirectories(Path.Combine(getPathDescargas(), carpeta)).Where(f => Regex.IsMatch(f, @"[\\/]\d+$")).ToList();
+            List<string> directorios = Directory.GetDirectories(Path.Combine(getPathDescargas(), carpeta)).Where(f => Regex.IsMatch(f, @"[\\/]\d+$")).ToList();
 
             List<int> ids = new List<int>();
-            foreach (string dir in direccions)
+            foreach (string dir in directorios)
             {
                 DirectoryInfo info = new DirectoryInfo(dir);
-                string result = info.Name;
-                ids.Add(Convert.ToInt32(result));
+                ids.Add(Convert.ToInt32(info.Name));
             }
             return ids;
         }
@@ -655,10 +639,8 @@ namespace JalriRio.Droid
 
         public void setTamTipografiaArchivo(double tam)
         {
-            // Path.Combine with a single-element array returns that element unchanged, so these
-            // are just the css folders under each downloads root.
-            string dirNovCss = Path.Combine(new string[] { Path.Combine(getPathDescargas(), "Novedades", "css") });
-            string dirManCss = Path.Combine(new string[] { Path.Combine(getPathDescargas(), "Manual", "css") });
+            string dirNovCss = Path.Combine(getPathDescargas(), "Novedades", "css");
+            string dirManCss = Path.Combine(getPathDescargas(), "Manual", "css");
 
             string nombreArchivoTipografia = "";
             // Values up to 0 select the small stylesheet, values of 2 or more the large one, and

@@ -23,10 +23,10 @@ namespace JalriRio.Droid.Services
         /// </summary>
         public override void finDownload(string errorText, int fatalError)
         {
-            Page f = PagesController.getPController().getLastPage();
-            if (f.GetType() == typeof(manualItemPage))
+            Page lastPage = PagesController.getPController().getLastPage();
+            if (lastPage.GetType() == typeof(manualItemPage))
             {
-                manualItemPage manPage = (manualItemPage)f;
+                manualItemPage manPage = (manualItemPage)lastPage;
                 if (manPage.nodoItem.id == articulo.id)
                 {
                     Device.BeginInvokeOnMainThread(delegate {
@@ -64,7 +64,7 @@ namespace JalriRio.Droid.Services
                 localPath = Path.GetDirectoryName(archivo.Replace(stripPath, ""));
                 System.Console.WriteLine("locapPath Replaced is : "+localPath);
                 System.Console.WriteLine("archivo is : "+ archivo);
-                string[] dirs = localPath.Split(Convert.ToChar("/"));
+                string[] dirs = localPath.Split('/');
                 string current_folder = "";
                 // Each level is checked and created in turn, so no folder outside pathMan is ever
                 // created; a ".." segment that escapes makes comprobarRuta throw first.

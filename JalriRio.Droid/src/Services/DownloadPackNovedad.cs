@@ -23,14 +23,14 @@ namespace JalriRio.Droid.Services
         /// </summary>
         public override string obtenerPathDownload(string archivo)
         {
-            string pathMan = System.IO.Path.Combine(
+            string pathNov = System.IO.Path.Combine(
              System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments),
              "Descargas", "Novedades", articulo.id + "");
 
             if (Path.GetExtension(archivo) == ".html")
             {
-                localPath = Path.Combine(pathMan, articulo.titulo);
-                comprobarRuta(pathMan, localPath);
+                localPath = Path.Combine(pathNov, articulo.titulo);
+                comprobarRuta(pathNov, localPath);
                 stripPath = Path.GetDirectoryName(archivo);
                 stripPath = stripPath.Replace("http:/", "http://").Replace("https:/", "https://");
             }
@@ -39,22 +39,22 @@ namespace JalriRio.Droid.Services
                 localPath = Path.GetDirectoryName(archivo.Replace(stripPath, ""));
                 System.Console.WriteLine("locapPath Replaced is : " + localPath);
                 System.Console.WriteLine("archivo is : " + archivo);
-                string[] dirs = localPath.Split(Convert.ToChar("/"));
+                string[] dirs = localPath.Split('/');
                 string current_folder = "";
-                // Folders are checked against pathMan before creation, so a ".." segment that
+                // Folders are checked against pathNov before creation, so a ".." segment that
                 // escapes throws before anything is written.
                 foreach (var dir in dirs)
                 {
                     current_folder = Path.Combine(current_folder, dir);
-                    string _folder_path = Path.Combine(pathMan, current_folder);
-                    comprobarRuta(pathMan, _folder_path);
+                    string _folder_path = Path.Combine(pathNov, current_folder);
+                    comprobarRuta(pathNov, _folder_path);
                     if (!Directory.Exists(_folder_path))
                     {
                         Directory.CreateDirectory(_folder_path);
                     }
                     localPath = Path.Combine(_folder_path, Path.GetFileName(archivo));
                 }
-                comprobarRuta(pathMan, localPath);
+                comprobarRuta(pathNov, localPath);
             }
             return localPath;
         }
